@@ -184,21 +184,21 @@ namespace UnityEngine
     // The stand-in's frame loop: the example and tests call Step where the engine's loop would run
     public static class EngineLoop
     {
-        public static float realtimeSinceStartup;
+        private static float clock;
         private static readonly List<(MonoBehaviour owner, IEnumerator routine, float wakeAt)> waiting = new List<(MonoBehaviour, IEnumerator, float)>();
 
         internal static void Resume(MonoBehaviour owner, IEnumerator routine)
         {
             if (!owner || !routine.MoveNext()) return;
             float wait = routine.Current is WaitForSecondsRealtime w ? w.waitTime : 0f;
-            waiting.Add((owner, routine, realtimeSinceStartup + wait));
+            waiting.Add((owner, routine, clock + wait));
         }
 
         // Advances the clock and resumes each coroutine whose wait is over
         public static void Step(float seconds)
         {
-            realtimeSinceStartup += seconds;
-            var due = waiting.Where(w => w.wakeAt <= realtimeSinceStartup).ToList();
+            clock += seconds;
+            var due = waiting.Where(w => w.wakeAt <= clock).ToList();
             foreach (var w in due)
             {
                 waiting.Remove(w);
