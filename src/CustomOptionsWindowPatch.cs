@@ -44,10 +44,10 @@ namespace PeakRandomCustomRunMod
                     buttonObj = UnityEngine.Object.Instantiate(buttons[0].gameObject, parent);
                     buttonObj.name = "RandomRunButton";
                     // Copied LocalizedText components would overwrite the label
-                    LocalizedText[] ltts = buttonObj.GetComponentsInChildren<LocalizedText>(true);
-                    for (int i = 0; i < ltts.Length; i++)
+                    LocalizedText[] localizedTexts = buttonObj.GetComponentsInChildren<LocalizedText>(true);
+                    for (int i = 0; i < localizedTexts.Length; i++)
                     {
-                        if (ltts[i] != null) UnityEngine.Object.DestroyImmediate(ltts[i]);
+                        if (localizedTexts[i] != null) UnityEngine.Object.DestroyImmediate(localizedTexts[i]);
                     }
                     buttonObj.transform.SetSiblingIndex(buttons[0].transform.GetSiblingIndex() + 1);
                 }

@@ -64,10 +64,10 @@ namespace PeakRandomCustomRunMod
                     // The copied LocalizedText components would overwrite the custom header with
                     // the localized string, so every one is removed, including those on inactive
                     // children.
-                    LocalizedText[] ltts = _randomRunBoardObj.GetComponentsInChildren<LocalizedText>(true);
-                    for (int i = 0; i < ltts.Length; i++)
+                    LocalizedText[] localizedTexts = _randomRunBoardObj.GetComponentsInChildren<LocalizedText>(true);
+                    for (int i = 0; i < localizedTexts.Length; i++)
                     {
-                        if (ltts[i] != null) UnityEngine.Object.DestroyImmediate(ltts[i]);
+                        if (localizedTexts[i] != null) UnityEngine.Object.DestroyImmediate(localizedTexts[i]);
                     }
 
                     // Позиционируем шильдик под родительским блоком, сформировав единый стек
@@ -349,13 +349,13 @@ namespace PeakRandomCustomRunMod
                     {
                         if (kvp.Value != null)
                         {
-                            LootData item = kvp.Value.GetComponent<LootData>();
+                            LootData lootData = kvp.Value.GetComponent<LootData>();
                             // Items without LootData or without a known rarity get a default
                             // weight of 50.
                             int weight = 50;
-                            if (item != null && LootData.RarityWeights != null && LootData.RarityWeights.ContainsKey(item.Rarity))
+                            if (lootData != null && LootData.RarityWeights != null && LootData.RarityWeights.ContainsKey(lootData.Rarity))
                             {
-                                weight = LootData.RarityWeights[item.Rarity];
+                                weight = LootData.RarityWeights[lootData.Rarity];
                             }
                             chaosWeights[kvp.Key] = weight;
                         }
