@@ -173,16 +173,12 @@ namespace PeakRandomCustomRunMod
             {
                 if (__instance == null || __instance.text == null) return;
 
-                MonoBehaviour mb = __instance as MonoBehaviour;
-                if (mb != null)
-                {
-                    mb.StartCoroutine(UpdateTitleRoutine(__instance));
-                }
+                __instance.StartCoroutine(UpdateTitleRoutine(__instance));
             }
             catch { }
         }
 
-        private static System.Collections.IEnumerator UpdateTitleRoutine(AscentUI ui)
+        private static IEnumerator UpdateTitleRoutine(AscentUI ui)
         {
             // The challenge flag may arrive late from the room or lobby. The title is polled every
             // 0.5 s for up to 20 tries, about 10 seconds of real time, then left unchanged.
