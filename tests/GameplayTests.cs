@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9, 10 and 12: Chaos loot, the petrification setting and the localized texts
+// Chaos loot, the petrification setting and the localized texts
 public class GameplayTests : HostTest
 {
     private static void Items()

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 5-8 and 13: the random run, the close lock, completion, achievements and the shared flag
+// The random run, the close lock, completion, achievements and the shared flag
 public class RandomRunTests : HostTest
 {
     private static readonly int Today = DateTime.UtcNow.Year * 10000 + DateTime.UtcNow.Month * 100 + DateTime.UtcNow.Day;

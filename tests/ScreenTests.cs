@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 1-4 and 11: the load, the next-run board, the ascent title, the boarding pass and the tooltips
+// The load, the next-run board, the ascent title, the boarding pass and the tooltips
 public class ScreenTests : HostTest
 {
     [Fact]
